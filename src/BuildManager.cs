@@ -1,0 +1,37 @@
+/*
+ * Destroys the listed scene objects in Awake, before any Start runs. The release list is cleared
+ * only when Debug.isDebugBuild is false, while the outside-of-editor list is destroyed in every
+ * run.
+ */
+using UnityEngine;
+
+/// <summary>
+/// Helper class to clean up the build from unnecessary game objects.
+/// </summary>
+public class BuildManager : MonoBehaviour
+{
+    public GameObject[] removedInReleaseBuild;
+    public GameObject[] removedOutsideOfEditor;
+    public GameObject[] removedInWinRT;
+    public GameObject[] removedInAmazonBuild;
+
+    void Awake()
+    {
+        if (!Debug.isDebugBuild)
+        {
+            foreach (GameObject o in removedInReleaseBuild)
+            {
+                Destroy(o);
+            }
+        }
+
+        foreach (GameObject o in removedOutsideOfEditor)
+        {
+            Destroy(o);
+        }
+    }
+
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PelnoNor.UnityComponents
+{
+	[RequireComponent(typeof(Renderer))]
+	public class EditableSortingLayer : MonoBehaviour {
+
+	}
+}
