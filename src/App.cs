@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using PelnoNor.BrareLinServer;
+using PelnoNor.Ads;
 
 public class App : BaseApp
 {

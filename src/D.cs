@@ -6,6 +6,7 @@
 using System.Diagnostics;
 using PelnoNor.Utils;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 
 /// <summary>

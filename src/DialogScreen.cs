@@ -9,6 +9,7 @@ using PelnoNor.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using PelnoNor.Ads;
 
 public class DialogScreen : TweenFadeGUIScreen
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using GarleVia.Libraries.Flow3D;
-using GarleVia.Libraries.Flow3D.LevelPacks;
+using static GarleVia.Libraries.Flow3D.LevelPacks;
 using PelnoNor.ScreenSystem;
 using UnityEngine;
 

@@ -616,7 +616,7 @@ public class GameCube : MonoBehaviour
         {
             var pipeType = tile.Type == TileType.Block
                                ? CubePipeMesh.Type.Block
-                               : tile.Type == TileType.Dot ? CubePipeMesh.Type.Dot : CubePipeMesh.Type.None;
+                               : tile.Type == TileType.Dot ? CubePipeMesh.Type.Dot : CubePipeMesh.Type.Empty;
             var tileColor = tile.Type == TileType.Dot
                                 ? pathColors[tile.DotColor - 1]
                                 : tile.Type == TileType.Block ? Color.white : emptyColor;
@@ -662,10 +662,10 @@ public class GameCube : MonoBehaviour
         if (!showPaths)
             return tile.Type == TileType.Dot
                        ? CubePipeMesh.Type.Dot
-                       : CubePipeMesh.Type.None;
+                       : CubePipeMesh.Type.Empty;
 
         if (tile.Type == TileType.Dot)
-            return fromDir == Direction.None && toDir == Direction.None ? CubePipeMesh.Type.Dot : CubePipeMesh.Type.DotEnd;
+            return fromDir == Direction.None && toDir == Direction.None ? CubePipeMesh.Type.Dot : CubePipeMesh.Type.ConnectedDot;
 
         if (fromDir == Direction.None || toDir == Direction.None)
             return CubePipeMesh.Type.LineEnd;

@@ -22,7 +22,7 @@ public class ScreenInfoMessageFullscreen : TweenFadeGUIScreen
 
   public sealed class Parameter
   {
-    public BrareLinServer.InfoMessage message;
+    public PelnoNor.BrareLinServer.InfoMessage message;
     public Action actionAfter;
   }
     

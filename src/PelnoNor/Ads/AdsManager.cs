@@ -109,6 +109,7 @@ namespace PelnoNor.Ads
         [Header("Admob")]
         public AdmobIdentifiers bannerTopIds;
         public AdmobIdentifiers bannerBottomIds;
+        public AdmobIdentifiers interstitialIds;
 
         [Header("Unity Ads")] 
         public string unityAdsAndroidAppId;
@@ -121,6 +122,7 @@ namespace PelnoNor.Ads
         public bool neverUseTestAds;
 
         public int maxInterstitialsPerSession;
+        public int minPuzzlesSolvedBeforeInterstitials;
         public int firstAppLaunchExtraInterstitialDelay;
         public int[] interstitialDisplayTimes;
 
@@ -162,6 +164,8 @@ namespace PelnoNor.Ads
         public float BannerHeight { get; private set; }
         
         public bool IsInitialized { get; private set; }
+
+        public float LastInterstitialTime { get { return _sessionData.LastInterstitialTime; } }
 
         static NativeEvents nativeEvents
         {
@@ -336,8 +340,9 @@ namespace PelnoNor.Ads
             }
         }
 
-        public void ShowInterstitialIfReady(string adIdentifier, Action willDisplayInterstitial, Action onFinished)
+        public void ShowInterstitialIfReady(Action willDisplayInterstitial, Action onFinished)
         {
+            string adIdentifier = interstitialIds.currentPlatformId;
             if (!DoShowInterstitialIfReady(adIdentifier, willDisplayInterstitial, onFinished))//Won't finish if video ad is displayed otherwise
             {
                 if (onFinished != null)
@@ -554,7 +559,7 @@ namespace PelnoNor.Ads
             }
         }
 
-        public bool ShowVideoAd(Action<bool> callback)
+        public bool ShowVideoAd(Action<bool> callback = null)
         {
             return _rewardedAdPlatformBinder != null && _rewardedAdPlatformBinder.CanShowRewardedVideo(null) && _rewardedAdPlatformBinder.ShowRewardedVideo(callback, null);
         }

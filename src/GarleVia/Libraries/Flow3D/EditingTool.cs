@@ -1,0 +1,9 @@
+namespace GarleVia.Libraries.Flow3D
+{
+    public enum EditingTool
+    {
+        Path,
+        Block,
+        Bridge
+    }
+}

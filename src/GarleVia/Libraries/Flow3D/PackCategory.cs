@@ -1,0 +1,8 @@
+namespace GarleVia.Libraries.Flow3D
+{
+    public enum PackCategory
+    {
+        Classic,
+        SixSides
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarleVia.Libraries.Flow3D
+{
+    public enum TileType
+    {
+        Empty,
+        Dot,
+        Block,
+        Normal = Empty
+    }
+}

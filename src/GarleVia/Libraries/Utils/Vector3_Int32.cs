@@ -1,0 +1,48 @@
+using UnityEngine;
+
+namespace GarleVia.Libraries.Utils
+{
+    public struct Vector3_Int32
+    {
+        public int x;
+        public int y;
+        public int z;
+
+        public Vector3_Int32(int x, int y, int z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static Vector3_Int32 operator +(Vector3_Int32 a, Vector3_Int32 b)
+        {
+            return new Vector3_Int32(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
+        public static bool operator ==(Vector3_Int32 a, Vector3_Int32 b)
+        {
+            return a.x == b.x && a.y == b.y && a.z == b.z;
+        }
+
+        public static bool operator !=(Vector3_Int32 a, Vector3_Int32 b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Vector3_Int32 && this == (Vector3_Int32) obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return x ^ (y << 10) ^ (z << 20);
+        }
+
+        public static implicit operator Vector3(Vector3_Int32 v)
+        {
+            return new Vector3(v.x, v.y, v.z);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for Unity Analytics (UnityEngine.Analytics): custom events go to the log.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Analytics
+{
+    public static class Analytics
+    {
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) =>
+            Debug.Log("Analytics: " + customEventName + " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
+    }
+}

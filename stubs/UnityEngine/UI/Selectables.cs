@@ -1,0 +1,36 @@
+// Stands in for Unity's UI controls (UnityEngine.UI): Selectable, Button, InputField.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        // the graphic the control tints: here the Image on its own object
+        public Image image => GetComponent<Image>();
+
+        public virtual bool IsInteractable() => interactable;
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onClick.Invoke();
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public string text { get; set; } = "";
+    }
+}
