@@ -48,16 +48,14 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        static string id;
-        // stable per data folder, as a device keeps its id
+        // kept in the data folder, as a device keeps its id
         public static string deviceUniqueIdentifier
         {
             get
             {
-                if (id != null) return id;
                 var file = Path.Combine(Application.persistentDataPath, "device-id");
-                if (File.Exists(file)) return id = File.ReadAllText(file).Trim();
-                id = Guid.NewGuid().ToString("N");
+                if (File.Exists(file)) return File.ReadAllText(file).Trim();
+                var id = Guid.NewGuid().ToString("N");
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllText(file, id);
                 return id;

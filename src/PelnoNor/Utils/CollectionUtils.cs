@@ -30,8 +30,3 @@ namespace PelnoNor.Utils
 		}
 	}
 }
-
-// PackListView imports this namespace; the helpers stay in PelnoNor.Utils, where all their callers look.
-namespace PelnoNor.Utils.Extensions
-{
-}
