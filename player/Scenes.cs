@@ -37,6 +37,7 @@ public static class Scenes
 
     static void Loading()
     {
+        Add<ES2Init>(null, "ES2Init");
         Add<BeginScenceController>(null, "BeginScenceController", b => Set(b, "_imgBar", Img(b, "imgBar", "bar")));
         var service = Add<BaseService>(null, "BaseService");
         Add<AdsController>(null, "AdsController");
@@ -149,6 +150,7 @@ public static class Scenes
             m.adProfiles = new[] { AdsManager.AdProfile.BannerPlacement.Bottom, AdsManager.AdProfile.BannerPlacement.Top }
                 .Select(p => new AdsManager.AdProfile { name = "Banner" + p, weight = 1, allowInterstitials = true, bannerPlacement = p }).ToArray();
             m.bannerBottomIds = m.bannerTopIds = new AdsManager.AdmobIdentifiers { android = "ca-app-pub-XXXXXXXXXXXXXXXX/ZZZZZZZZZZ" };
+            m.interstitialIds = new AdsManager.AdmobIdentifiers { android = "ca-app-pub-3333333333333333/4444444444" };
             m.unityAdsAndroidAppId = "YOUR_UNITY_ADS_GAME_ID";
             m.neverUseTestAds = true;
             m.maxInterstitialsPerSession = 3;
@@ -251,6 +253,8 @@ public static class Scenes
             Btn(s, "RestorePurchases", () => PurchaseManager.current.RestorePurchases());
             s.buttonFreeHint = Btn(s, "buttonFreeHint", () => App.current.ShowVideoAd(true)).image.rectTransform;
             s.packListContainer = Add<RectTransform>(s, "packListContainer");
+            s.allAccessPassContainer = Add<RectTransform>(s, "allAccessPassContainer");
+            s.textAllAccessPassPrice = Add<Text>(s.buttonBuyPacks = Btn(s.allAccessPassContainer, "buttonBuyPacks", null), "textAllAccessPassPrice");
             s.categoryTitlesPool = Pool<IndexedObjectPool>(s.packListContainer, null, Prefab<Text>("CategoryTitle").gameObject);
             s.packItemsPool = Pool<IndexedObjectPool>(s.packListContainer, null, Prefab<StorePackItem>("StorePackItem", i => Button(i.gameObject)).gameObject);
         });
@@ -295,7 +299,8 @@ public static class Scenes
         Panel<DialogNoHintsLeft>(manager);
         Panel<DialogTimeTrialEnded>(manager, d =>
         {
-            Btn(d, "RestartTimeTrial", d.RestartTimeTrial);
+            // the scene's restart button also closes the dialog (RestartPuzzle closes its own in code)
+            Btn(d, "RestartTimeTrial", () => { ScreenManager.current.NavigateBack(); d.RestartTimeTrial(); });
             Btn(d, "Dismiss", d.Dismiss);
         });
     }
@@ -351,7 +356,8 @@ public static class Scenes
             screen.gameObject.AddComponent<DialogBackgroundHandler>();
             screen.gameObject.AddComponent<DialogLoadingContainerHandler>();
         }
-        screen.gameObject.SetActive(false);
+        // the level browser starts with the scene, so its Start does not undo its first scroll
+        screen.gameObject.SetActive(screen is ScreenLevelBrowser);
         return screen;
     }
 

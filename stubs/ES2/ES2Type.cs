@@ -1,5 +1,5 @@
 // Stand-in for Easy Save 2's ES2Type (how one type is written and read), ES2Writer, ES2Reader and
-// ES2TypeManager (the registry ES2Init fills; filled on first use by calling ES2Init.Init if no one has).
+// ES2TypeManager (the registry that the scene's ES2Init fills).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,12 +21,6 @@ public static class ES2TypeManager
 
     internal static ES2Type Get(Type t)
     {
-        if (types == null)
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var init = a.GetType("ES2Init");
-                if (init != null) { init.GetMethod("Init").Invoke(null, null); break; }
-            }
         ES2Type es2Type;
         if (types != null && types.TryGetValue(t.IsEnum ? typeof(Enum) : t, out es2Type)) return es2Type;
         throw new NotSupportedException("ES2: no ES2Type for " + t);

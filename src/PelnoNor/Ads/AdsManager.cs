@@ -235,7 +235,6 @@ namespace PelnoNor.Ads
         protected virtual void Start()
         {
             _adPlatform = AdPlatform.Admob;
-            SetUserSpecificConfiguration();
 
             switch (_adPlatform)
             {
@@ -243,6 +242,7 @@ namespace PelnoNor.Ads
                     _adPlatformBinder = new AdmobBinder(neverUseTestAds ? null : AdmobTestDeviceIds);
                     break;
             }
+            SetUserSpecificConfiguration(); // after the binder: canDisplayBanners asks it
 
             string aId = String.Empty;
             aId = unityAdsAndroidAppId;

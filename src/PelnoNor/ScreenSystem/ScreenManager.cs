@@ -27,6 +27,7 @@ namespace PelnoNor.ScreenSystem
 		private object _displayedParam;
 		private readonly Stack<KeyValuePair<GUIScreen, object>> _backStack = new Stack<KeyValuePair<GUIScreen, object>>();
 		private readonly List<GUIScreen> _popups = new List<GUIScreen>();
+		private bool _started;
 
 		private void Awake()
 		{
@@ -41,6 +42,14 @@ namespace PelnoNor.ScreenSystem
 
 		private void Update()
 		{
+			if (!_started)
+			{
+				// screens the scene holds active (the level browser) have run Start: they hide until shown
+				_started = true;
+				foreach (var screen in _screens)
+					if (screen != displayedScreen && !_popups.Contains(screen))
+						screen.gameObject.SetActive(false);
+			}
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				if (_popups.Count == 0 && _backStack.Count == 0)

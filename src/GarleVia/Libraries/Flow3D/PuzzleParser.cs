@@ -272,7 +272,7 @@ namespace GarleVia.Libraries.Flow3D
                 version = int.Parse(header[1]);
             }
 
-            for (int i = 0; i < level; ++i)
+            for (int i = 0; i < (version < 3 ? 2 * level : level); ++i)
                 reader.ReadLine();
 
             CubePuzzle puzzle = ParseSingleTextWithSpecificVersion(reader, version);
