@@ -309,6 +309,9 @@ public static class Scenes
     {
         var scroll = Add<ScrollRectSnap>(p, "ScrollView");
         var content = Content(scroll);
+        // one 600-wide page in view; the pages lie along the content from its left edge
+        ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 750);
+        content.pivot = new Vector2(0, 0.5f);
         Set(p, "_scrollSnap", scroll);
         Set(p, "_transformScrollView", content);
         Set(p, "_imgCircles", Enumerable.Range(0, 3).Select(i => Img(p, "circle" + i, "dot")).ToArray());

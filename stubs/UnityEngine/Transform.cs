@@ -105,7 +105,7 @@ namespace UnityEngine
         }
     }
 
-    // anchors and pivot stay at the middle (nothing sets them): the anchored position is the local position
+    // anchors stay at the middle (nothing sets them): the anchored position is the local position
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
@@ -117,7 +117,8 @@ namespace UnityEngine
             get => localPos;
             set => localPos = new Vector3(value.x, value.y, localPos.z);
         }
-        public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
         public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;
