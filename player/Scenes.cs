@@ -101,6 +101,7 @@ public static class Scenes
             g.rotationController.gameCamera = camera;
             g.rotationController.gameCube = g;
             g.inputController = g.gameObject.AddComponent<CubeInputController>();
+            g.inputController.noClickOverUI = true;
         });
         var game = Add<GameController>(null, "GameController", c => c.gameCube = cube);
 
@@ -176,6 +177,7 @@ public static class Scenes
         manager.exitPopup = exit.gameObject;
         main._panelRate = Add<RateController>(main, "RateController", RatePopup).gameObject;
         main._panelRate.SetActive(false);
+        manager.selfClosingPopups = new[] { main._panelRate, manager.GetComponentInChildren<ChangeNameController>(true).gameObject };
         Btn(main, "ButtonPlay_Click", main.ButtonPlay_Click);
         Btn(main, "OpenDailyPuzzlePack", main.OpenDailyPuzzlePack);
         Btn(main, "ScreenTimeTrial", () => ScreenManager.current.GoToScreen<ScreenTimeTrial>(null));
@@ -260,7 +262,12 @@ public static class Scenes
         });
         Panel<ScreenAbout>(manager, s =>
         {
-            s.buttonCloudSync = Add<ButtonCloudSync>(s, "buttonCloudSync", b => Button(b.gameObject).onClick.AddListener(s.CloudSyncButton_Click));
+            s.buttonCloudSync = Add<ButtonCloudSync>(s, "buttonCloudSync", b =>
+            {
+                Button(b.gameObject).onClick.AddListener(s.CloudSyncButton_Click);
+                b.imageOn = Img(b, "imageOn", "cloud_on");
+                b.imageOff = Img(b, "imageOff", "cloud_off");
+            });
             Btn(s, "ResetPackProgress", s.ResetPackProgress);
             Btn(s, "SendEmail", () => App.current.SendEmail());
         });
@@ -279,6 +286,7 @@ public static class Scenes
         var popup = Add<ChangeNameController>(manager, "ChangeNameController", c =>
         {
             Set(c, "_myController", board);
+            Set(c, "_myInput", Add<InputField>(c, "_myInput", f => f.characterLimit = 15));
             Btn(c, "BtnClick0", () => c.BtnClick(0));
             Btn(c, "BtnClick1", () => c.BtnClick(1));
         });
@@ -356,6 +364,8 @@ public static class Scenes
         var screen = Add(manager, typeof(T).Name, init);
         if (screen is DialogScreen)
         {
+            // the full-screen background that takes the pointer from what lies under the dialog
+            screen.gameObject.AddComponent<Image>().raycastTarget = true;
             screen.gameObject.AddComponent<DialogBackgroundHandler>();
             screen.gameObject.AddComponent<DialogLoadingContainerHandler>();
         }

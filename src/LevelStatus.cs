@@ -26,8 +26,8 @@ public sealed class LevelStatus
 	public void MergeResult(int bestMoves, int stars)
 	{
 		// A BestMoves of zero or less means there is no record yet, so the first result is always
-		// taken.
-		if (BestMoves <= 0 || bestMoves < BestMoves)
+		// taken; an incoming zero is no record and replaces none.
+		if (bestMoves > 0 && (BestMoves <= 0 || bestMoves < BestMoves))
 		{
 			BestMoves = bestMoves;
 		}

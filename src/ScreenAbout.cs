@@ -68,6 +68,7 @@ public class ScreenAbout : TweenFadeGUIScreen
 
     private void UpdateCloudSyncToggle()
     {
+        buttonCloudSync.isOn = DataManager.current.cloudSyncEnabled.Value;
     }
 
     private void UpdateLastSyncDate()

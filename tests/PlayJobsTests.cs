@@ -185,9 +185,13 @@ public class PlayJobsTests
     [Fact]
     public void Job09_TimeTrialCountsDownAdvancesEndsWithTheStreakAndRestarts()
     {
-        var shows = Shows(Run().Play(Cmds(TrialSolvingOne, "show", "wait 30", "show", "click Dismiss", "wait 1", "show",
+        // under the ended dialog: drags along face 0 each way from every tile, so some start on a dot (the level is random)
+        var snake = new[] { "0:0:0", "0:1:0", "0:2:0", "0:2:1", "0:1:1", "0:0:1", "0:0:2", "0:1:2", "0:2:2" };
+        var drags = Enumerable.Range(0, 8).SelectMany(i => new[] { snake.Skip(i), snake.Reverse().Skip(i) }).Select(t => "drag " + string.Join(" ", t));
+        var shows = Shows(Run().Play(Cmds(TrialSolvingOne, "show", "wait 30", drags.ToArray(), "show", "click Dismiss", "wait 1", "show",
             "click buttonTime1", "wait 31", "click RestartTimeTrial", "wait 1", "show")));
         Assert.Contains("title: Level 2\n", shows[0]);
+        Assert.Equal(Cube(shows[0]), Cube(shows[1])); // the dialog took the pointer
         Assert.Matches("textTimeLeft: 0:2[0-9]\n", shows[0]);
         Assert.Contains("popup DialogTimeTrialEnded", shows[1]);
         Assert.Contains("textTimeLeft: 0:00\n", shows[1]);

@@ -71,15 +71,15 @@ public class PuzzleTests
         p.EditingTool = EditingTool.Block;
         p.Select(p.GetTile(0, 2, 2));
         p.EditingTool = EditingTool.Path;
-        for (int color = 1; color <= 2; color++)
+        foreach (int color in new[] { 1, 3, 4 }) // written as colours 1, 2, 3
         {
             p.EditingColor = color;
-            Assert.True(Draw(p, color == 1
-                ? new[] { p.GetTile(0, 0, 1), p.GetTile(0, 1, 1), p.GetTile(0, 2, 1) }
-                : new[] { p.GetTile(0, 1, 0), p.GetTile(0, 1, 1), p.GetTile(0, 1, 2) }));
+            Assert.True(Draw(p, color == 1 ? new[] { p.GetTile(0, 0, 1), p.GetTile(0, 1, 1), p.GetTile(0, 2, 1) }
+                : color == 3 ? new[] { p.GetTile(0, 1, 0), p.GetTile(0, 1, 1), p.GetTile(0, 1, 2) }
+                : new[] { p.GetTile(1, 0, 0), p.GetTile(1, 1, 0) }));
         }
         string text = Text(p);
-        Assert.Equal("3 .B.A+A.B#" + new string('.', 18) + " A(0ab0bb0cb) B(0ba0bb0bc) \n", text);
+        Assert.Equal("3 .B.A+A.B#CC" + new string('.', 16) + " A(0ab0bb0cb) B(0ba0bb0bc) C(1aa1ba) \n", text);
         Assert.Equal(text, Text(Parse(text)));
 
         string old = Application.persistentDataPath;
@@ -110,9 +110,11 @@ public class PuzzleTests
 
         var local = new PlayerProgress();
         local.GetPack("classic", 2)[1].MergeResult(5, 1);
+        local.GetPack("classic", 2)[0].MergeResult(7, 3);
         local.MergeWithProgress(loaded);
         var l = local.Packs["classic"];
         Assert.Equal(new[] { 3, 5, 2 }, new[] { l.Count, l[1].BestMoves, l[1].Stars }); // fewest moves, most stars
+        Assert.Equal(new[] { 7, 3 }, new[] { l[0].BestMoves, l[0].Stars }); // unsolved there: the record stays
     }
 
     [Fact]

@@ -61,13 +61,14 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job12_ResetProgressClearsOnlyOnOk()
+    public void Job12_CloudSyncShowsWhatIsStoredAndResetClearsOnlyOnOk()
     {
-        var reset = new[] { "click ScreenAbout", "wait 1", "click ResetPackProgress" };
+        var reset = new[] { "click ScreenAbout", "wait 1", "show", "click ResetPackProgress" };
         var toPacks = new[] { "key Escape", "wait 1", "click ButtonPlay_Click", "wait 1", "show" };
-        var output = new PlayerRun(_fixture.Server.Url).Play(Cmds(OpenLevel1, Solve1, ToMain, reset, "dialog Cancel", toPacks,
-            "key Escape", "wait 1", reset, "dialog OK", toPacks));
+        var output = new PlayerRun(_fixture.Server.Url).Play(Cmds("wait 6", "click ScreenAbout", "wait 1", "click buttonCloudSync",
+            "key Escape", OpenLevel1, Solve1, ToMain, reset, "dialog Cancel", toPacks, "key Escape", "wait 1", reset, "dialog OK", toPacks));
 
+        Assert.Contains("imageOn <cloud_on>", output.Split("screen ScreenAbout")[1]); // stored on by the click, shown on return
         Assert.Equal(2, Count(output, "[dialog] Reset all your progress?"));
         var lists = output.Split("screen ScreenPackList").Skip(1).ToArray();
         Assert.Contains("textStars: 3 / 96", lists[0]);
@@ -88,18 +89,20 @@ public class ServiceJobsTests
     [Fact]
     public void Job14_RenameRefusesAnEmptyNameAndSavesAnAcceptedOne()
     {
-        var name = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var name = "N" + Guid.NewGuid().ToString("N").Substring(0, 14); // typed with 5 more characters than the field holds
         var run = new PlayerRun(_fixture.Server.Url);
         var output = run.Play("wait 6", "click LeaderboardController", "wait 2", "click _changeNameBtn", "wait 1",
             "type ChangeNameController/_myInput", "click ChangeNameController/BtnClick0", "wait 1", "show",
-            "type ChangeNameController/_myInput " + name, "click ChangeNameController/BtnClick0", "wait 2", "show");
+            "type ChangeNameController/_myInput " + name + "Robin", "click ChangeNameController/BtnClick0", "wait 2", "show",
+            "key Escape", "wait 1", "show");
 
+        Assert.DoesNotContain("PopupAskExit", output); // the reopened board took the back key
         Assert.Contains("popup ChangeNameController", output);
         Assert.Contains("_myTxtMessage: Please enter your name!", output);
         var reloaded = output.Split("popup LeaderboardController").Last();
-        Assert.Contains("_myNameTxt: " + name, reloaded);
-        Assert.Contains("_txtName: " + name, reloaded);
-        Assert.Contains("_myNameTxt: " + name, run.Play("wait 6", "click LeaderboardController", "wait 2", "show"));
+        Assert.Contains("_myNameTxt: " + name + "\n", reloaded);
+        Assert.Contains("_txtName: " + name + "\n", reloaded);
+        Assert.Contains("_myNameTxt: " + name + "\n", run.Play("wait 6", "click LeaderboardController", "wait 2", "show"));
     }
 
     [Fact]

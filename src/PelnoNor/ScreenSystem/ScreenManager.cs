@@ -19,6 +19,9 @@ namespace PelnoNor.ScreenSystem
 		[Tooltip("Shown by the back key when there is nothing to go back to.")]
 		public GameObject exitPopup;
 
+		[Tooltip("Popups outside the screen system that take the back key themselves.")]
+		public GameObject[] selfClosingPopups = new GameObject[0];
+
 		public event Action<GUIScreen, GUIScreen> ScreenDidChange;
 
 		public GUIScreen displayedScreen { get; private set; }
@@ -54,7 +57,10 @@ namespace PelnoNor.ScreenSystem
 			{
 				if (_popups.Count == 0 && _backStack.Count == 0)
 				{
-					if (exitPopup != null && !exitPopup.activeSelf)
+					// nothing may be open over the screen: a popup closing itself (a board reopened
+					// by the rename popup, the rate and rename popups) takes the key
+					if (exitPopup != null && !exitPopup.activeSelf && !selfClosingPopups.Any(p => p.activeInHierarchy)
+						&& !_screens.Any(s => s != displayedScreen && s.gameObject.activeSelf))
 					{
 						exitPopup.SetActive(true);
 					}

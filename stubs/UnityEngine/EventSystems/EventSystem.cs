@@ -2,6 +2,7 @@
 // event data and the pointer/drag handler interfaces. The player raises UI events through the stand-in
 // entries EventSystem.Click and EventSystem.Drag (Unity takes them from its own input module).
 using System;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -51,8 +52,18 @@ namespace UnityEngine.EventSystems
             if (current == this) current = null;
         }
 
-        public bool IsPointerOverGameObject() => pointerOver != null;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOver != null;
+        public bool IsPointerOverGameObject() => pointerOver != null || Object.FindObjectsOfType<UI.Graphic>().Any(Hit);
+        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
+
+        // as Unity's graphic raycaster: an enabled raycast target whose rect holds the pointer
+        static bool Hit(UI.Graphic g)
+        {
+            if (!g.raycastTarget || !g.enabled || !(g.transform is RectTransform)) return false;
+            var c = new Vector3[4];
+            g.rectTransform.GetWorldCorners(c);
+            var p = Input.mousePosition;
+            return p.x >= c[0].x && p.x <= c[2].x && p.y >= c[0].y && p.y <= c[2].y;
+        }
 
         /// <summary>Stand-in: a tap on go (press, release, click), as Unity sends it to the first object up
         /// the hierarchy that handles each event.</summary>

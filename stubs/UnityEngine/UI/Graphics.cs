@@ -13,6 +13,8 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
+        // the scene's rects are not laid out as drawn, so only a Graphic the scene marks takes the pointer
+        public bool raycastTarget { get; set; }
     }
 
     public class Text : Graphic

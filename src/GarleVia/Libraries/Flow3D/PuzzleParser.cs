@@ -61,19 +61,9 @@ namespace GarleVia.Libraries.Flow3D
         {
             // Create new dot IDs from 1
             Dictionary<int, int> colors = new Dictionary<int, int>();
-            foreach (int colorId in puzzle.ColorsUsed)
-                colors[colorId] = colorId;
-
-            // Fill empty holes in the IDs sequence: "1, 5" becomes "1, 2"
-            int max = colors.Max(kvp => kvp.Key);
-            for (int i = max; i >= 2; i--)
-            {
-                if (!colors.ContainsKey(i - 1))
-                {
-                    colors[i - 1] = colors[i];
-                    colors.Remove(i);
-                }
-            }
+            // in order, so that holes in the IDs sequence close: "1, 5" becomes "1, 2"
+            foreach (int colorId in puzzle.ColorsUsed.OrderBy(c => c))
+                colors[colors.Count + 1] = colorId;
 
             writer.Write(puzzle.Size, PointBits);
             writer.Write(puzzle.Faces, PointFaceBits);
@@ -194,19 +184,9 @@ namespace GarleVia.Libraries.Flow3D
         {
             // Create new dot IDs from 1
             Dictionary<int, int> colors = new Dictionary<int, int>();
-            foreach (int colorId in puzzle.ColorsUsed)
-                colors[colorId] = colorId;
-
-            // Fill empty holes in the IDs sequence: "1, 5" becomes "1, 2"
-            int max = colors.Max(kvp => kvp.Key);
-            for (int i = max; i >= 2; i--)
-            {
-                if (!colors.ContainsKey(i - 1))
-                {
-                    colors[i - 1] = colors[i];
-                    colors.Remove(i);
-                }
-            }
+            // in order, so that holes in the IDs sequence close: "1, 5" becomes "1, 2"
+            foreach (int colorId in puzzle.ColorsUsed.OrderBy(c => c))
+                colors[colors.Count + 1] = colorId;
 
             // Convert the puzzle to string
             StringBuilder writer = new StringBuilder();
