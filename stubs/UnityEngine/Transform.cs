@@ -1,4 +1,4 @@
-// Stands in for Unity's engine API (UnityEngine): Transform hierarchy and RectTransform.
+// Stands in for Unity's engine API (UnityEngine): Transform hierarchy, RectTransform and RectTransformUtility.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,6 +127,17 @@ namespace UnityEngine
             corners[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax));
             corners[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax));
             corners[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin));
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        // on the screen-space canvas, world corners are screen pixels
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            var c = new Vector3[4];
+            rect.GetWorldCorners(c);
+            return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
     }
 }

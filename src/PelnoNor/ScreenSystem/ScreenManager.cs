@@ -57,8 +57,8 @@ namespace PelnoNor.ScreenSystem
 			{
 				if (_popups.Count == 0 && _backStack.Count == 0)
 				{
-					// nothing may be open over the screen: a popup closing itself (a board reopened
-					// by the rename popup, the rate and rename popups) takes the key
+					// only with nothing open over the screen: a popup that closes itself on the back key
+					// (the rate or rename popup, a board the rename popup reopened) takes it
 					if (exitPopup != null && !exitPopup.activeSelf && !selfClosingPopups.Any(p => p.activeInHierarchy)
 						&& !_screens.Any(s => s != displayedScreen && s.gameObject.activeSelf))
 					{

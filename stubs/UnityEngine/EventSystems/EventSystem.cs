@@ -56,14 +56,8 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
 
         // as Unity's graphic raycaster: an enabled raycast target whose rect holds the pointer
-        static bool Hit(UI.Graphic g)
-        {
-            if (!g.raycastTarget || !g.enabled || !(g.transform is RectTransform)) return false;
-            var c = new Vector3[4];
-            g.rectTransform.GetWorldCorners(c);
-            var p = Input.mousePosition;
-            return p.x >= c[0].x && p.x <= c[2].x && p.y >= c[0].y && p.y <= c[2].y;
-        }
+        static bool Hit(UI.Graphic g) =>
+            g.raycastTarget && g.enabled && g.transform is RectTransform rect && RectTransformUtility.RectangleContainsScreenPoint(rect, Input.mousePosition);
 
         /// <summary>Stand-in: a tap on go (press, release, click), as Unity sends it to the first object up
         /// the hierarchy that handles each event.</summary>

@@ -31,13 +31,13 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        string value = "";
+        string typed = "";
         public int characterLimit { get; set; }
         // text typed or set is cut to the character limit (0: none)
         public string text
         {
-            get => value;
-            set => this.value = characterLimit > 0 && value.Length > characterLimit ? value.Substring(0, characterLimit) : value;
+            get => typed;
+            set => typed = characterLimit > 0 && value.Length > characterLimit ? value.Substring(0, characterLimit) : value;
         }
     }
 }
