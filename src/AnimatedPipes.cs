@@ -71,7 +71,11 @@ public class AnimatedPipes : MonoBehaviour
         {
             _objectCount = 0;
 
-            _validMapValue++;
+            if (++_validMapValue == 0)
+            {
+                System.Array.Clear(_pipeMap, 0, _pipeMap.Length);
+                _validMapValue = 1;
+            }
             pipesPool.SetIndex(0, true);
             cornersPool.SetIndex(0, true);
             var startPoints = new List<Vector3_Int32>();

@@ -1,7 +1,6 @@
 /*
  * Destroys the listed scene objects in Awake, before any Start runs. The release list is cleared
- * only when Debug.isDebugBuild is false, while the outside-of-editor list is destroyed in every
- * run.
+ * only when Debug.isDebugBuild is false, and the outside-of-editor list only outside the editor.
  */
 using UnityEngine;
 
@@ -25,10 +24,12 @@ public class BuildManager : MonoBehaviour
             }
         }
 
+#if !UNITY_EDITOR
         foreach (GameObject o in removedOutsideOfEditor)
         {
             Destroy(o);
         }
+#endif
     }
 
     void Start()

@@ -8,9 +8,9 @@ public class CrossAdsController
 #elif UNITY_ANDROID
 		using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative");
-			pluginInstance.CallStatic("LoadAndShow", activity);
+			using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative"))
+				pluginInstance.CallStatic("LoadAndShow", activity);
 		}
 		
 #elif UNITY_IPHONE
@@ -23,9 +23,9 @@ public class CrossAdsController
 #elif UNITY_ANDROID
     using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
     {
-        AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative");
-        pluginInstance.CallStatic("Load", activity);
+        using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative"))
+            pluginInstance.CallStatic("Load", activity);
 	}
     
 #elif UNITY_IPHONE
@@ -38,9 +38,9 @@ public class CrossAdsController
 #elif UNITY_ANDROID
     using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
     {
-        AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative");
-        pluginInstance.CallStatic("Show", activity);
+        using (AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative"))
+            pluginInstance.CallStatic("Show", activity);
 	}
     
 #elif UNITY_IPHONE
@@ -52,8 +52,8 @@ public class CrossAdsController
 #if UNITY_EDITOR
         return true;
 #elif UNITY_ANDROID
-		AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative");
-		return pluginInstance.CallStatic<bool>("isHaveAds");
+		using (AndroidJavaObject pluginInstance = new AndroidJavaObject("CrossAdsNative"))
+			return pluginInstance.CallStatic<bool>("isHaveAds");
 #elif UNITY_IPHONE
 		return false;
 #endif

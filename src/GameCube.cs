@@ -217,7 +217,7 @@ public class GameCube : MonoBehaviour
                     Quaternion rotation;
                     if (_puzzle.Faces == 1)
                     {
-                        position = new Vector3(-halfSize + x + 0.5f, halfSize - y);
+                        position = new Vector3(-halfSize + x + 0.5f, halfSize - y - 0.5f);
                         rotation = Quaternion.identity;
                     }
                     else

@@ -39,7 +39,7 @@ public class ItemLeaderboard : MonoBehaviour
         _txtScore.text = _score;
         _txtRank.text = idRank.ToString();
         rankItem = idRank;
-        name = _name;
+        nameItem = _name;
         scoreItem = _score;
         // The player's own row takes _mecolor on all three texts regardless of rank; otherwise
         // ranks 1 to 3 get their own colour, any other rank such as 4 gets _defaultcolor, and name

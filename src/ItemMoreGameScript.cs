@@ -86,7 +86,7 @@ public class ItemMoreGameScript : MonoBehaviour
 			yield return www;
 
 			www.LoadImageIntoTexture(_iconTexture);
-			if (_iconTexture == null)
+			if (!string.IsNullOrEmpty(www.error))
 			{
 				Debug.Log("K load dc");
 			}
@@ -117,7 +117,7 @@ public class ItemMoreGameScript : MonoBehaviour
 			yield return www;
 
 			www.LoadImageIntoTexture(_imgTexture);
-			if (_imgTexture == null)
+			if (!string.IsNullOrEmpty(www.error))
 			{
 				Debug.Log("K load dc");
 			}

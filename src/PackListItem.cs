@@ -68,7 +68,7 @@ public class PackListItem : MonoBehaviour
 		if (locked)
 		{
 			// With StarsToUnlock 30 and 12 stars, the message shows 18.
-			textDescription.text = string.Format(ScriptLocalization.Format.Get_Stars_To_Unlock, "<color=FFF>" + (pack.StarsToUnlock - totalStars) + "</color>");
+			textDescription.text = string.Format(ScriptLocalization.Format.Get_Stars_To_Unlock, "<color=#FFF>" + (pack.StarsToUnlock - totalStars) + "</color>");
 			textStars.text = string.Empty;
 			textPercent.text = string.Empty;
 			imagePieProgress.fillAmount = 0;

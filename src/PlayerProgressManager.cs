@@ -262,10 +262,10 @@ public class PlayerProgressManager : MonoBehaviour, CloudSyncPlatform.ICallbacks
                     category.StarsFreeOnly += lvl.Stars;
 
                 if (lvl.IsSolved) {
-                    category.SolvedFree++;
+                    category.SolvedFull++;
 
-                    if (pack.Additional)
-                        category.SolvedFull++;
+                    if (!pack.Additional)
+                        category.SolvedFree++;
                 }
             }
         }

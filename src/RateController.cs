@@ -68,7 +68,7 @@ public class RateController : MonoBehaviour
 	/// </summary>
 	public void Rate(int stars)
 	{
-		for (int i = 0; i <= stars; i++)
+		for (int i = 0; i < this.stars.Length; i++)
 		{
 			if (i <= stars)
 			{

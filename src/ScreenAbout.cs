@@ -31,7 +31,7 @@ public class ScreenAbout : TweenFadeGUIScreen
             var starsOfFreeClassic = category.StarsFreeOnly;
             var starsOfFreeInfo = LevelPacks.Info.GetCategory (PackCategory.Classic);
             var freePuzzles = starsOfFreeInfo.TotalStars_FreeOnly;
-            if (starsOfFreeClassic >= freePuzzles) {
+            if (result && starsOfFreeClassic >= freePuzzles) {
                 DataManager.current.solvedAllResetCount.Value++;
             }
 

@@ -60,7 +60,7 @@ public class ScreenInfoMessageFullscreen : TweenFadeGUIScreen
       : ColorUtils.ParseHex(titleColorValue));
 
     textMessage.text = message.description;
-    textButtonOK.text = message.actions[0].label;
+    textButtonOK.text = message.actions.Count > 0 ? message.actions[0].label : ScriptLocalization.OK;
 
     textMessage.alignment = message.HasFlag(FlagCenterText) ? TextAnchor.MiddleCenter : TextAnchor.MiddleLeft;
   }

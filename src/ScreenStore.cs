@@ -144,6 +144,7 @@ public class ScreenStore : TweenFadeGUIScreen {
             _freeHintTween = new GoTweenFlow(new GoTweenCollectionConfig().setIterations(-1, GoLoopType.PingPong));
             _freeHintTween.insert(animFreeHintDelay,
                 new GoTween(buttonFreeHint, animFreeHintDuration, new GoTweenConfig().scale(animFreeHintScale)));
+            Go.addTween(_freeHintTween);
             _freeHintTween.play();
         }
     }

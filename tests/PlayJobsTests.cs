@@ -81,7 +81,7 @@ public class PlayJobsTests
         Assert.DoesNotContain("Classic Plus", shows[0]); // paid, not bought
         Assert.StartsWith("screen ScreenPackList", shows[1]); // a locked pack does not open
         Assert.Contains("[PackListItem(Clone)] (off)\nimagePieProgress <pie> 0\nimageLock <lock>\ntextTitle: 6 Sides\n"
-                        + "textDescription: Get <color=FFF>3</color> more stars to unlock", shows[1]);
+                        + "textDescription: Get <color=#FFF>3</color> more stars to unlock", shows[1]);
     }
 
     [Fact]
@@ -171,15 +171,23 @@ public class PlayJobsTests
     [Fact]
     public void Job08_SixSidesTurnsOnADragAndDrawsAfterALongPress()
     {
-        var shows = Shows(Run().Play(Cmds(Level1, Solve1, "click buttonNextLevel", "wait 1", "key Escape", "wait 1", "key Escape",
+        var run = Run();
+        var shows = Shows(run.Play(Cmds(Level1, Solve1, "click buttonNextLevel", "wait 1", "key Escape", "wait 1", "key Escape",
             "wait 1", "click button6Sides", "wait 1", "click 6 Sides", "wait 1", "click 1", "wait 1",
             "drag 2:1:0 2:1:1 2:1:2", "show", "drag 540,1200 540,700", "wait 1",
             "press 3:2:2", "hold 1.2", "move 3:2:1", "wait 0.3", "move 3:2:0", "wait 0.3", "release 3:2:0", "wait 0.3", "show")));
+        // five hints leave F; a long press on its dot, then the same press held under the no-hints dialog
+        var underDialog = Shows(run.Play(Cmds("wait 6", "click ButtonPlay_Click", "wait 1", "click button6Sides", "wait 1",
+            "click 6 Sides", "wait 1", "click 1", "wait 1", "drag 540,1200 540,700", "wait 1", Hint, Hint, Hint, Hint, Hint,
+            "press 3:0:0", "hold 1.2", "release 3:0:0", Hint, "show", "press 3:0:0", "hold 1.2", "move 2:0:2", "wait 0.3",
+            "release 2:0:2", "wait 0.3", "show")));
         Assert.Contains("title: 6 Sides 1\n", shows[0]);
         Assert.Contains("textMoves: 0\n", shows[0]); // without the long press the drag turned the cube
         Assert.Contains("face 2\n.C.\n...\n...\nface 3\nFED\nE..\n..D\nface 4\n...\n.BA\n..C\nface 5\nA..\n", shows[0]);
         Assert.Contains("textMoves: 1\ntextBestMoves: Best: -\ntextFilledPaths: Filled: 1/6\n", shows[1]);
         Assert.Contains("face 3\nFED\nE.d\n..D\n", shows[1]);
+        Assert.Contains("popup DialogNoHintsLeft", underDialog[0]);
+        Assert.Equal(Cube(underDialog[0]), Cube(underDialog[1])); // the dialog took the press: no select after the hold
     }
 
     [Fact]

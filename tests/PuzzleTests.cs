@@ -65,7 +65,6 @@ public class PuzzleTests
     public void Editing_PlacesBridgeBlockDotsAndPaths_PacksAndParsesBack_DataManagerKeepsLevels()
     {
         var p = new CubePuzzle(3, 3) { EditingMode = true };
-        p.GameWon += () => { };
         p.EditingTool = EditingTool.Bridge;
         p.Select(p.GetTile(0, 1, 1));
         p.EditingTool = EditingTool.Block;

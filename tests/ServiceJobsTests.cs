@@ -131,6 +131,17 @@ public class ServiceJobsTests
         Assert.Contains("OpenURL: https://example.com/news\nscreen ScreenPackList", output);
         Assert.Contains("screen ScreenPackList", again);
         Assert.DoesNotContain("InfoMessage", again);
+
+        // a second message, with its own id and no actions: shown on the next launch, its button still leads on
+        using var server = OwnServer(out var dir);
+        var messages = Path.Combine(dir, "messages.json");
+        File.WriteAllText(messages, File.ReadAllText(messages).Replace("\n    ]", ",\n      { \"id\": 2, \"title\": \"Second\", \"description\": \"No actions\", "
+            + "\"actions\": [], \"first_display_after_launches\": 1, \"max_view_count\": 1 }\n    ]"));
+        var second = new PlayerRun(server.Url);
+        second.Play("wait 6", "click ButtonPlay_Click", "wait 1", "click buttonOK", "wait 1");
+        var next = second.Play("wait 6", "click ButtonPlay_Click", "wait 1", "show", "click buttonOK", "wait 1", "show");
+        Assert.Contains("textTitle: Second\ntextMessage: No actions\n[buttonOK]\ntextButtonOK: OK", next);
+        Assert.Contains("screen ScreenPackList", next);
     }
 
     [Fact]
@@ -170,6 +181,15 @@ public class ServiceJobsTests
         Assert.Contains("circle0 <dot>\ncircle1 <dot>\ncircle2 <dot>", output);
         Assert.EndsWith("OpenURL: market://details?id=com.example.pipegarden\n", output); // quit: nothing more
         Assert.Contains("1 1", _fixture.Server.BannerViews);
+
+        // icons that fail to download are not kept in the cache
+        using var server = OwnServer(out var dir);
+        var games = Path.Combine(dir, "more-games.json");
+        File.WriteAllText(games, File.ReadAllText(games).Replace("images/icon", "missing/icon"));
+        var run = new PlayerRun(server.Url);
+        run.Play("wait 6", "key Escape", "wait 1", "show");
+        Assert.Empty(Directory.GetFiles(run.DataDir, "icon*.png"));
+        Assert.NotEmpty(Directory.GetFiles(run.DataDir, "banner*.png"));
     }
 
     // ---- the rules the jobs rest on ----

@@ -21,7 +21,7 @@ namespace PelnoNor.Ads
 
         public void LoadInterstitial(string adUnitId)
         {
-            if (string.IsNullOrEmpty(adUnitId) || _interstitial != null)
+            if (string.IsNullOrEmpty(adUnitId) || CanDisplayInterstitial())
             {
                 return;
             }
@@ -33,7 +33,7 @@ namespace PelnoNor.Ads
             }
 
             _interstitial = new InterstitialAd(adUnitId);
-            _interstitial.OnAdClosed += (s, e) => { DismissedInterstitial(this, EventArgs.Empty); };
+            _interstitial.OnAdClosed += (s, e) => { ((InterstitialAd)s).Destroy(); DismissedInterstitial(this, EventArgs.Empty); };
 
             _interstitial.LoadAd(adRequestBuilder.Build());
         }

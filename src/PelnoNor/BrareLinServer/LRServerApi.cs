@@ -48,6 +48,7 @@ namespace PelnoNor.BrareLinServer
 					onComplete(resultObj);
 				}
 			}
+			www.Dispose();
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace PelnoNor.BrareLinServer
 			public string													lang;	
 			public string													str;	
 		}
-        public object id;
+        public string id;
         public string app_id;
 		public string use_resource_id;
 		public string title;

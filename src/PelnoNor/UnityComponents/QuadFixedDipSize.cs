@@ -21,6 +21,14 @@ namespace PelnoNor.UnityComponents
 			UpdateSize();
 		}
 
+		void OnDestroy()
+		{
+			if (ScreenSizeObserver.current != null)
+			{
+				ScreenSizeObserver.current.SizeChanged -= UpdateSize;
+			}
+		}
+
 		public void UpdateSize()
 		{
 			transform.localScale = ScreenUtils.DipToWorldUnits(targetCamera, new Vector2(dipWidth, dipHeight));

@@ -38,6 +38,7 @@ namespace UnityEngine.Advertisements
 
         public static void Show() => Show(null, null);
         public static void Show(string placementId) => Show(placementId, null);
+        public static void Show(ShowOptions showOptions) => Show(null, showOptions);
 
         public static void Show(string placementId, ShowOptions showOptions)
         {

@@ -41,6 +41,10 @@ namespace Assets.Scripts.Game
             {
                 HandleMouseDown(Input.mousePosition);
             }
+            else if (Input.GetMouseButtonDown(0))
+            {
+                _noClickUntilNextMouseDown = true;
+            }
             else if (Input.GetMouseButton(0))
             {
                 HandleMouseMove(Input.mousePosition);
@@ -100,13 +104,13 @@ namespace Assets.Scripts.Game
         {
             hasActiveInput = false;
 
-            _isClicking = false;
             if (PerformUnselect != null) PerformUnselect(mousePosition);
 
             if (selectAfterLongClickOnly && !_isClicking)
             {
                 if (LongClickCancelled != null) LongClickCancelled(true);
             }
+            _isClicking = false;
         }
     }
 }

@@ -700,7 +700,7 @@ namespace GarleVia.Libraries.Flow3D
 		{
 			if (FilledPaths == TotalPaths)
 			{
-				GameWon();
+				if (GameWon != null) GameWon();
 			}
 		}
 

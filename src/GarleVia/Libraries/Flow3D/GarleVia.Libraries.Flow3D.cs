@@ -118,7 +118,7 @@ namespace GarleVia.Libraries.Flow3D
             List<Tile> list = new List<Tile>();
             bool found = false;
 
-            for (int index = 0; index < Tiles.Count - 1; index++)
+            for (int index = 0; index < Tiles.Count; index++)
             {
                 Tile tile = Tiles[index];
                 if (!found && tile == tileToFind)

@@ -78,7 +78,7 @@ namespace PelnoNor.Ads.Platforms
                 return false;
             }
 
-            if (!Advertisement.IsReady())
+            if (!CanShowRewardedVideo(adIdentifier))
             {
                 return false;
             }
@@ -93,8 +93,11 @@ namespace PelnoNor.Ads.Platforms
             }
             else
             {
-                //Show video ad with default handler
-                Advertisement.Show();
+                //Show video ad on the default placement, with the same handler
+                Advertisement.Show(new ShowOptions
+                {
+                    resultCallback = result => { if (callback != null) callback(result == ShowResult.Finished); }
+                });
             }
             return true;
         }
