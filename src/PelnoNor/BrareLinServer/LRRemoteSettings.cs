@@ -76,7 +76,7 @@ namespace PelnoNor.BrareLinServer
 		public int[] GetIntArray(string key)
 		{
 			string val = GetString(key, string.Empty);
-			return !string.IsNullOrEmpty(val) ? val.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => int.Parse(v.Trim())).ToArray() : null;
+			return !string.IsNullOrEmpty(val) ? val.Split(',').Select(v => int.Parse(v.Trim())).ToArray() : null;
 		}
 
 		/// <summary>
