@@ -36,7 +36,6 @@ namespace UnityEngine.Advertisements
         public static bool IsReady() => isInitialized && Time.frameCount >= readyFrame;
         public static bool IsReady(string placementId) => IsReady();
 
-        public static void Show() => Show(null, null);
         public static void Show(string placementId) => Show(placementId, null);
         public static void Show(ShowOptions showOptions) => Show(null, showOptions);
 

@@ -67,7 +67,11 @@ namespace PelnoNor.Ads.Platforms
 
             display.Call("getMetrics", metrics);
             int densityDpi = metrics.Get<int>("densityDpi");
-            display.Dispose(); windowService.Dispose(); currentActivity.Dispose(); metrics.Dispose(); unityClass.Dispose();
+            display.Dispose();
+            windowService.Dispose();
+            currentActivity.Dispose();
+            metrics.Dispose();
+            unityClass.Dispose();
 
             //Actual screen width in Density Pixels
             //Width: http://stackoverflow.com/questions/12424623/android-screen-width-and-density
