@@ -108,7 +108,7 @@ public class BeginScenceController : MonoBehaviour
     
     IEnumerator LoadAdsConfig()
     {
-        yield return StartCoroutine(HTTPControllerScript.GetAdsConfig((System.Action<string>)((string result) =>
+        yield return StartCoroutine(HTTPControllerScript.GetAdsConfig((string result) =>
         {
             Debug.Log(result + " result");
 
@@ -136,7 +136,7 @@ public class BeginScenceController : MonoBehaviour
 
                 ApplyNewConfig();
             }
-        })));
+        }));
     }
 
     void ApplyNewConfig()

@@ -56,7 +56,7 @@ public class ChangeNameController : MonoBehaviour
     private IEnumerator SubmitName(string _newName)
     {
         _myTxtMessage.text = "Submit your name...";
-        yield return StartCoroutine(HTTPControllerScript.ChangeName(_newName, int.Parse("26"), (result) =>
+        yield return StartCoroutine(HTTPControllerScript.ChangeName(_newName, 26, (result) =>
         {
             // An empty reply, or one containing "fail", counts as failure and keeps the popup
             // open.

@@ -180,7 +180,7 @@ public class DailyPuzzlesManager : MonoBehaviour
             var bytes = reader.ReadBytes(strLen);
             var number = (int) reader.Read(14);
             var randVal = (int) reader.Read(16);
-            var str = Encoding.ASCII.GetString(bytes); allRefs[i] = new DailyPuzzleRef { Sku = str, Number = number, RandomValue = randVal };
+            allRefs[i] = new DailyPuzzleRef { Sku = Encoding.ASCII.GetString(bytes), Number = number, RandomValue = randVal };
         }
 
         // Takes puzzleCount consecutive entries from the day key and wraps with modulo: with 100

@@ -161,8 +161,7 @@ public class GameController : BaseCubeController
     public void GotoNextLevel() {
         if(_timeTrialInfo != null) {
             if(_timeTrialInfo.levelsLeft == null || _timeTrialInfo.levelsLeft.Count == 0) {
-                var enumerable = Enumerable.Range(0, _levelPack.LevelCount).OrderBy(n => Random.value);
-                _timeTrialInfo.levelsLeft = new Stack<int>(enumerable);
+                _timeTrialInfo.levelsLeft = new Stack<int>(Enumerable.Range(0, _levelPack.LevelCount).OrderBy(n => Random.value));
             }
             _currentLevel = -1;
             LoadLevel(_timeTrialInfo.levelsLeft.Pop());

@@ -112,7 +112,7 @@ public class LeaderboardController : TweenFadeGUIScreen {
 
     public IEnumerator LoadData()
     {
-        modeID = int.Parse("26");
+        modeID = 26;
         // Submitting the score also returns the leaderboard, so the reply goes straight to
         // ReadData.
         yield return StartCoroutine(HTTPControllerScript.SubmitScore(highScore, _myName, modeID, (result => {
@@ -161,7 +161,7 @@ public class LeaderboardController : TweenFadeGUIScreen {
                     // the next submission.
                     if (score >= highScore)
                     {
-                        PlayerPrefs.SetFloat("HighScore", (float)score);
+                        PlayerPrefs.SetFloat("HighScore", score);
                     }
                 }
 

@@ -71,8 +71,7 @@ public class PopupAskExit : MonoBehaviour
 
 	bool isValid(SimpleJSON.JSONNode _node)
 	{
-		string _android = string.Empty;
-		_android = _node["linkandroid"].Value;
+		string _android = _node["linkandroid"].Value;
 		if (string.IsNullOrEmpty(_android)) {
 			return false;
 		}
@@ -137,10 +136,9 @@ public class PopupAskExit : MonoBehaviour
 
 	internal void QuitGame()
 	{
-		System.Diagnostics.ProcessThreadCollection ptc = System.Diagnostics.Process.GetCurrentProcess().Threads;
-		foreach (System.Diagnostics.ProcessThread thread_loopVariable in ptc)
+		foreach (System.Diagnostics.ProcessThread thread in System.Diagnostics.Process.GetCurrentProcess().Threads)
 		{
-			thread_loopVariable.Dispose();
+			thread.Dispose();
 		}
 
 		System.Diagnostics.Process.GetCurrentProcess().Kill();

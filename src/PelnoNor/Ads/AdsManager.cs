@@ -244,10 +244,7 @@ namespace PelnoNor.Ads
             }
             SetUserSpecificConfiguration(); // after the binder: canDisplayBanners asks it
 
-            string aId = String.Empty;
-            aId = unityAdsAndroidAppId;
-
-            _rewardedAdPlatformBinder = new UnityAdsBinder(aId, useTestVideoAds);
+            _rewardedAdPlatformBinder = new UnityAdsBinder(unityAdsAndroidAppId, useTestVideoAds);
 
 
             UpdateBannerAd();
@@ -464,12 +461,12 @@ namespace PelnoNor.Ads
             float cameraPlaceholderHeight = 0;
             //Note: with unit Density Pixels (DP), 1dp is equivalent to 1px on the reference screen density which is 160dpi (hence the division by 160 below)
 
-            SetAdPlaceholderHeight(cameraPlaceholderHeight + bannerHeight * ((float)finalScreenDpi / 160f));
+            SetAdPlaceholderHeight(cameraPlaceholderHeight + bannerHeight * (finalScreenDpi / 160f));
         }
 
         void SetAdPlaceholderHeight(float height)
         {
-            BannerHeight = height <= 0 ? 0 : height + extraBannerMargin * ((float)finalScreenDpi / 160f);
+            BannerHeight = height <= 0 ? 0 : height + extraBannerMargin * (finalScreenDpi / 160f);
 
             Rect gameRect, placeholderRect;
             if (_adProfile.adPlacement.UseBannerTop())

@@ -67,7 +67,7 @@ namespace PelnoNor.BrareLinServer
 		public string[] GetStringArray(string key)
 		{
 			string val = GetString(key, string.Empty);
-			return !string.IsNullOrEmpty(val) ? val.Split(',').ToArray() : null;
+			return !string.IsNullOrEmpty(val) ? val.Split(',') : null;
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace PelnoNor.Utils
 			get
 			{
 				_screenDpiFactor = ScreenDpi / 160;
-				return _screenDpiFactor > 0 ? _screenDpiFactor : _screenDpiFactor;
+				return _screenDpiFactor;
 			}
 		}
 
@@ -78,8 +78,7 @@ namespace PelnoNor.Utils
 
 		public static bool IsPointerOverUIObject()
 		{
-			bool uiIsActive = EventSystem.current.IsPointerOverGameObject();
-			return uiIsActive || (Input.touchCount > 0 && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId));
+			return EventSystem.current.IsPointerOverGameObject() || (Input.touchCount > 0 && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId));
 		}
 	}
 }
