@@ -92,9 +92,9 @@ public class AppSocialManager : SocialManager
     
     public void ReportTimeTrialTryCount()
     {
-        int maxTimeTrialCount = 3 * ScreenTimeTrial.TrialTimes.Length;
+        int maxTimeTrialCount = ScreenTimeTrial.MaxLevel * ScreenTimeTrial.TrialTimes.Length;
         int gameTriedCount = 0;
-        for (int level = 1; level <= 3; level++)
+        for (int level = ScreenTimeTrial.MinLevel; level <= ScreenTimeTrial.MaxLevel; level++)
         {
             foreach (int time in ScreenTimeTrial.TrialTimes)
             {

@@ -69,7 +69,7 @@ public class ChangeNameController : MonoBehaviour
                 _myTxtMessage.text = "Change name successfully";
                 // The name is saved only after the server accepts it, so a failed request leaves
                 // the stored name unchanged.
-                PlayerPrefsController.SetStringData("USER_NAME", _newName);
+                PlayerPrefsController.SetStringData(RegisterKey.USER_NAME, _newName);
                 _myBorder.DOScale(0.3f, 0.3f).SetEase(Ease.InBack).OnComplete(DeactivePopup);
             }
         }));

@@ -133,7 +133,7 @@ public class CubeTile : MonoBehaviour {
             // ignored for bridges.
             var index = fromDir == Direction.Left || fromDir == Direction.Right ||
                 toDir == Direction.Left || toDir == Direction.Right
-                ? 0 : 1;
+                ? BridgeIndex_LeftRight : BridgeIndex_TopBottom;
             RemovePipe(_pipeMeshes[index]);
             _pipeMeshes[index] = CreatePipe(CubePipeMesh.Type.BridgeLine, color, fromDir, toDir, useFillerPipe);
             _bridgesUsed[index] = true;

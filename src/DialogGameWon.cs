@@ -20,7 +20,7 @@ public class DialogGameWon : DialogScreen
 
     public Color wrongMoveColor = new Color(1f, 0.2f, 0.2f);
 
-    public Image[] imageStars = new Image[3];
+    public Image[] imageStars = new Image[App.StarsPerLevel];
     public float animStarsInterval = .3f;
     public float animStarsDuration = .7f;
     public float animStarScale = 1.8f;
@@ -50,7 +50,7 @@ public class DialogGameWon : DialogScreen
             _tweenStars.destroy();
         }
         var flow = new GoTweenFlow();
-        for (var i = 0; i < 3; i++)
+        for (var i = 0; i < App.StarsPerLevel; i++)
         {
             // Child 0 is the star and child 1 its burst; both start at zero scale so unearned
             // stars stay hidden.

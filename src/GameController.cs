@@ -280,7 +280,7 @@ public class GameController : BaseCubeController
     {
         if (moves <= perfectMoves)
         {
-            return 3;
+            return App.StarsPerLevel;
         }
 
         if (moves <= perfectMoves * 1.5f)

@@ -65,11 +65,11 @@ public class LeaderboardController : TweenFadeGUIScreen {
         _myBorder.DOScale(1, 0.3f).SetEase(Ease.OutBack);
 		// Names over 15 characters are taken as encrypted: they are decrypted with the first 7
 		// characters dropped, then saved back so this runs only once.
-		_myName = PlayerPrefsController.GetStringData("USER_NAME", "Guest");
+		_myName = PlayerPrefsController.GetStringData(RegisterKey.USER_NAME, RegisterKey.DEFAULT_NAME);
         if (_myName.Length > 15)
         {
             _myName = StringCipher.Decrypt(_myName).Substring(7);
-            PlayerPrefsController.SetStringData("USER_NAME", _myName);
+            PlayerPrefsController.SetStringData(RegisterKey.USER_NAME, _myName);
         }
         _changeNameField.text = _myName;
         try
@@ -219,7 +219,7 @@ public class LeaderboardController : TweenFadeGUIScreen {
                 }
             }
         }
-        PlayerPrefsController.SetStringData("USER_NAME", _newName);
+        PlayerPrefsController.SetStringData(RegisterKey.USER_NAME, _newName);
         _changeNamePopup.SetActive(false);
     }
 

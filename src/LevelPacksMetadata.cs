@@ -46,7 +46,7 @@ public sealed class LevelPacksMetadata
 
 			cat.TotalPuzzleCount += pack.LevelCount;
 			// Three stars per level, so a 10-level pack adds 30.
-			cat.TotalStars += pack.LevelCount * 3;
+			cat.TotalStars += pack.LevelCount * App.StarsPerLevel;
 
 			if (pack.Additional)
 			{
@@ -54,7 +54,7 @@ public sealed class LevelPacksMetadata
 			}
 
 			cat.TotalPuzzleCount_FreeOnly += pack.LevelCount;
-			cat.TotalStars_FreeOnly += pack.LevelCount*3;
+			cat.TotalStars_FreeOnly += pack.LevelCount * App.StarsPerLevel;
 		}
 
 		// compute

@@ -20,7 +20,7 @@ public sealed class LevelStatus
 
 	public bool IsPerfect
 	{
-		get { return Stars == 3; }
+		get { return Stars == App.StarsPerLevel; }
 	}
 
 	public void MergeResult(int bestMoves, int stars)

@@ -88,7 +88,7 @@ public class PackListItem : MonoBehaviour
 
 			textTitle.color = pack.Color;
 			textDescription.text = pack.Description;
-			textStars.text = stars + (showMaxStars ? (" / " + (pack.LevelCount*3)) : string.Empty);
+			textStars.text = stars + (showMaxStars ? (" / " + (pack.LevelCount * App.StarsPerLevel)) : string.Empty);
 			// A fully solved pack shows 100 without the percent sign.
 			textPercent.text = percent < 100 ? (percent + " %" ) : "100";
 

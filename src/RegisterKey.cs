@@ -8,11 +8,7 @@ public class RegisterKey
 {
     public const string IS_FIRST_PLAY = "IS_FIRST_PLAY";
     public const string IS_HAVE_ADS = "IS_HAVE_ADS";
-    /// <summary>
-    /// The constant name and the stored string differ here, so search for USER_NAME when tracing
-    /// this value.
-    /// </summary>
-    public const string NAME_USER = "USER_NAME";
+    public const string USER_NAME = "USER_NAME";
     public const string DEFAULT_NAME = "Guest";
     public const string BEST_SCORE = "BEST_SCORE";
   

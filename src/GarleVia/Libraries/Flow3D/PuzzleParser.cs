@@ -243,7 +243,7 @@ namespace GarleVia.Libraries.Flow3D
         // *****************************************************************************************
         public static CubePuzzle ParseLevelText(TextReader reader, int level)
         {
-            int version = 3;
+            int version = ParserTextVersion;
             if (reader.Peek() == '@')
             {
                 string[] header = reader.ReadLine().Split("=".ToCharArray());
@@ -417,7 +417,7 @@ namespace GarleVia.Libraries.Flow3D
             for (int index = whiteSpaceIndex + 1; index < firstLine.Length; index++)
             {
                 char colorChar = firstLine[index];
-                int colorIndex = colorChar == '#' ? -1 : Math.Max(0, ColorChars.IndexOf(colorChar));
+                int colorIndex = colorChar == BlockChar ? -1 : Math.Max(0, ColorChars.IndexOf(colorChar));
 
                 // Create tile
                 Tile tile = puzzle.GetTile(face, rowIndex, colIndex);
