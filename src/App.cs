@@ -319,9 +319,9 @@ public class App : BaseApp
 
     public void SendEmail()
     {
-        string marketSssName = "Google Play";
+        string marketName = "Google Play";
         Application.OpenURL(string.Format("mailto:{0}?subject={1}%20{2}%20({3})", supportEmail,
-            appName.Replace(" ", "%20"), NativeUtils.AppVersionName, marketSssName));
+            appName.Replace(" ", "%20"), NativeUtils.AppVersionName, marketName));
     }
 
     public void ShareGame()

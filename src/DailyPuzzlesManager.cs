@@ -124,8 +124,8 @@ public class DailyPuzzlesManager : MonoBehaviour
                 continue;
             int packIndex = i + 1;
             
-            var stream = (TextAsset) Resources.Load("pkdaily_" + packIndex);
-            using (var memoryStream = new MemoryStream(stream.bytes)) {
+            var textAsset = (TextAsset) Resources.Load("pkdaily_" + packIndex);
+            using (var memoryStream = new MemoryStream(textAsset.bytes)) {
                 _dailyPuzzles.AddRange(LoadPuzzleRefs(memoryStream, today, count));
             }
         }

@@ -335,13 +335,13 @@ public class GameCube : MonoBehaviour
         rotationController.gameCamera     = gameCamera;
         rotationController.UpdateMeasurements();
 
-        var qfds = selectionCircle.GetComponent<QuadFixedDipSize>();
+        var quadFixedDipSize = selectionCircle.GetComponent<QuadFixedDipSize>();
         var dip = !rotationEnabled
                           ? selectionCircleDip
                           : selectionCircleDipIfRotationEnabled;
-        qfds.dipWidth  = dip;
-        qfds.dipHeight = dip;
-        qfds.UpdateSize();
+        quadFixedDipSize.dipWidth  = dip;
+        quadFixedDipSize.dipHeight = dip;
+        quadFixedDipSize.UpdateSize();
 
         GC.Collect();
     }

@@ -139,9 +139,9 @@ public class LeaderboardController : TweenFadeGUIScreen {
 
             SimpleJSON.JSONNode jsonNodeLeaderboard = SimpleJSON.JSONNode.Parse(data);
 
-            SimpleJSON.JSONArray gradesArray = jsonNodeLeaderboard["data"].AsArray;
+            SimpleJSON.JSONArray entriesArray = jsonNodeLeaderboard["data"].AsArray;
             int index = 0;
-            foreach (SimpleJSON.JSONNode node in gradesArray.Children)
+            foreach (SimpleJSON.JSONNode node in entriesArray.Children)
             {
                 // The entry flagged "me" fills the own-rank texts and records rank and score for
                 // UpdateName.

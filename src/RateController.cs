@@ -62,15 +62,15 @@ public class RateController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// stars is a zero-based index, so Rate(3) lights buttons 0 to 3, which is four stars, and
+	/// starIndex is zero-based, so Rate(3) lights buttons 0 to 3, which is four stars, and
 	/// takes the RateMe path logged as 4-5 stars. Rate(2) or lower opens reviewPanel instead, and
 	/// both paths save "Rated" as "true".
 	/// </summary>
-	public void Rate(int stars)
+	public void Rate(int starIndex)
 	{
 		for (int i = 0; i < this.stars.Length; i++)
 		{
-			if (i <= stars)
+			if (i <= starIndex)
 			{
 				if (activeStarSprite != null)
 				{
@@ -94,7 +94,7 @@ public class RateController : MonoBehaviour
 			}
 		}
 
-		if (stars >= 3)
+		if (starIndex >= 3)
 		{
 			BaseService.LogEvent("RateMeYes");
 

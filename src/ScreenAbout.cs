@@ -29,9 +29,9 @@ public class ScreenAbout : TweenFadeGUIScreen
             var progress = PlayerProgressManager.current.ComputeGlobalProgress();
             var category = progress.GetCategory(PackCategory.Classic);
             var starsOfFreeClassic = category.StarsFreeOnly;
-            var starsOfFreeInfo = LevelPacks.Info.GetCategory (PackCategory.Classic);
-            var freePuzzles = starsOfFreeInfo.TotalStars_FreeOnly;
-            if (result && starsOfFreeClassic >= freePuzzles) {
+            var classicInfo = LevelPacks.Info.GetCategory (PackCategory.Classic);
+            var freeStarsTotal = classicInfo.TotalStars_FreeOnly;
+            if (result && starsOfFreeClassic >= freeStarsTotal) {
                 DataManager.current.solvedAllResetCount.Value++;
             }
 

@@ -89,11 +89,11 @@ public class ScreenPackList : TweenFadeGUIScreen
     var allPacks = LevelPacks.Packs.ToList();
     allPacks = allPacks.Where(p => PurchaseManager.current.HasPurchasedPack(p.Sku)).ToList();
     
-    var playerProgressBasic = PlayerProgressManager.current.ComputeGlobalProgress();
+    var playerProgress = PlayerProgressManager.current.ComputeGlobalProgress();
 
-    packListBasic.DisplayPacks(allPacks.Where(p => p.Category == PackCategory.Classic).ToList() , playerProgressBasic);
+    packListBasic.DisplayPacks(allPacks.Where(p => p.Category == PackCategory.Classic).ToList() , playerProgress);
     
-    packList6Sides.DisplayPacks(allPacks.Where(p => p.Category == PackCategory.SixSides).ToList() , playerProgressBasic);
+    packList6Sides.DisplayPacks(allPacks.Where(p => p.Category == PackCategory.SixSides).ToList() , playerProgress);
   }
 
   
@@ -113,16 +113,16 @@ public class ScreenPackList : TweenFadeGUIScreen
 
     if(showList == packListBasic)
     {
-      HihglightButton(buttonBasic);
+      HighlightButton(buttonBasic);
     }
 
     else if(showList == packList6Sides)
     {
-      HihglightButton(button6Sides);
+      HighlightButton(button6Sides);
     }
   }
 
-  void HihglightButton(Button highlightButton)
+  void HighlightButton(Button highlightButton)
   {
     foreach (var singleButton in _buttons)
     {

@@ -223,7 +223,7 @@ public class ScrollRectPager : MonoBehaviour, IEventSystemHandler, IBeginDragHan
     public void OnEndDrag(PointerEventData eventData)
     {
         CleanupDragPositions();
-        var animated = true;
+        var snapToNearestPage = true;
 
         if (_dragPositions.Count > 0)
         {
@@ -234,16 +234,16 @@ public class ScrollRectPager : MonoBehaviour, IEventSystemHandler, IBeginDragHan
             if (delta.x > autoSwipeAboveDelta)
             {
                 ScrollToPage(currentPage, true);
-                animated = false;
+                snapToNearestPage = false;
             }
             else if (delta.x < -autoSwipeAboveDelta)
             {
                 ScrollToPage(currentPage + 1, true);
-                animated = false;
+                snapToNearestPage = false;
             }
         }
 
-        if (animated)
+        if (snapToNearestPage)
         {
             // Dragging ended without auto swipe, move to page closest to its horizontal position.
             ScrollToPage((int) Math.Round(scrollRect.horizontalNormalizedPosition * (pageCount - 1)), true);

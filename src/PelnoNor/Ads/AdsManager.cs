@@ -535,11 +535,11 @@ namespace PelnoNor.Ads
                 float weightSum = adProfiles.Sum(p => p.weight);
                 float intervalToMatch = BaseApp.current.normalizedUniqueDeviceId * weightSum;
 
-                float intervalLowBound = 0;
+                float intervalHighBound = 0;
                 foreach (AdProfile profile in adProfiles)
                 {
-                    intervalLowBound += profile.weight;
-                    if (intervalToMatch <= intervalLowBound)
+                    intervalHighBound += profile.weight;
+                    if (intervalToMatch <= intervalHighBound)
                     {
                         _adProfile = profile;
                         UnityEngine.Analytics.Analytics.CustomEvent(AdProfileAnalyticsEventName, new Dictionary<string, object>

@@ -13,8 +13,8 @@ namespace PelnoNor.Utils
 
 		public static void NativeLog(string text)
 		{
-			using (var player = new AndroidJavaClass("android.util.Log"))
-				player.CallStatic<int>("i", "Unity-NativeLog", text);
+			using (var log = new AndroidJavaClass("android.util.Log"))
+				log.CallStatic<int>("i", "Unity-NativeLog", text);
 		}
 
 		public static string AppVersionName

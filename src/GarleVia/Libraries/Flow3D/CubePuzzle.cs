@@ -84,22 +84,22 @@ namespace GarleVia.Libraries.Flow3D
 
 		private static void ConnectFaces(Tile[][] face1, Direction edgeOnFace1, Tile[][] face2, Direction edgeOnFace2, bool reversedConnection = false)
 		{
-			var a = GetEdgeTiles(face1, edgeOnFace1);
-			var b = GetEdgeTiles(face2, edgeOnFace2);
-			if (a.Count != b.Count)
+			var edgeTiles1 = GetEdgeTiles(face1, edgeOnFace1);
+			var edgeTiles2 = GetEdgeTiles(face2, edgeOnFace2);
+			if (edgeTiles1.Count != edgeTiles2.Count)
 			{
 				throw new Exception("Can't connect faces on the specified edge: they do not have the same size");
 			}
 
 			if (reversedConnection)
-				a = a.Reverse().ToList();
+				edgeTiles1 = edgeTiles1.Reverse().ToList();
 
-			for (int i = 0; i < a.Count; i++)
+			for (int i = 0; i < edgeTiles1.Count; i++)
 			{
-				Tile a2 = a[i];
-				Tile b2 = b[i];
-				a2.SetNeighbor(b2, edgeOnFace1);
-				b2.SetNeighbor(a2, edgeOnFace2);
+				Tile tile1 = edgeTiles1[i];
+				Tile tile2 = edgeTiles2[i];
+				tile1.SetNeighbor(tile2, edgeOnFace1);
+				tile2.SetNeighbor(tile1, edgeOnFace2);
 			}
 		}
 
@@ -219,7 +219,7 @@ namespace GarleVia.Libraries.Flow3D
 			var length = 0;
 			var currentTile = fromTile;
 			var intermediateNodes = new List<Tile>();
-			var ownerDirection = toDirection;
+			var direction = toDirection;
 
 			while (true)
 			{
@@ -227,7 +227,7 @@ namespace GarleVia.Libraries.Flow3D
 				length++;
 
 				var previousTile = currentTile;
-				currentTile = currentTile.GetNeighbor(ownerDirection);
+				currentTile = currentTile.GetNeighbor(direction);
 
 				if (currentTile == null) return;
 
@@ -235,7 +235,7 @@ namespace GarleVia.Libraries.Flow3D
 				{
 					var fromDir = currentTile.GetDirectionTo(previousTile);
 					var link = currentTile.GetLink(fromDir, Direction.Unknown);
-					ownerDirection = link.fromDirection != fromDir ? link.fromDirection : link.toDirection;
+					direction = link.fromDirection != fromDir ? link.fromDirection : link.toDirection;
 				}
 
 				if (!currentTile.IsBridge) break;

@@ -75,9 +75,9 @@ namespace PelnoNor.Ads.Platforms
 
             //Actual screen width in Density Pixels
             //Width: http://stackoverflow.com/questions/12424623/android-screen-width-and-density
-            int screenWidthDpi = (int)(Screen.width / (densityDpi / 160f));
+            int screenWidthDp = (int)(Screen.width / (densityDpi / 160f));
 
-            AdSize adSize = screenWidthDpi >= AdSize.Leaderboard.Width ? AdSize.Leaderboard : AdSize.Banner;
+            AdSize adSize = screenWidthDp >= AdSize.Leaderboard.Width ? AdSize.Leaderboard : AdSize.Banner;
             _admobAdsHelper.ShowBanner(adIdentifier, adSize, adPlacement.UseBannerTop() ? AdPosition.Top : AdPosition.Bottom);
             
             return adSize.Height;
