@@ -68,28 +68,28 @@ public class RateController : MonoBehaviour
 	/// </summary>
 	public void Rate(int starIndex)
 	{
-		for (int i = 0; i < this.stars.Length; i++)
+		for (int i = 0; i < stars.Length; i++)
 		{
 			if (i <= starIndex)
 			{
 				if (activeStarSprite != null)
 				{
-					this.stars[i].image.sprite = activeStarSprite;
+					stars[i].image.sprite = activeStarSprite;
 				}
 				else
 				{
-					this.stars[i].image.color = Color.yellow;
+					stars[i].image.color = Color.yellow;
 				}
 			}
 			else
 			{
 				if (inactiveStarSprite != null)
 				{
-					this.stars[i].image.sprite = inactiveStarSprite;
+					stars[i].image.sprite = inactiveStarSprite;
 				}
 				else
 				{
-					this.stars[i].image.color = Color.white;
+					stars[i].image.color = Color.white;
 				}
 			}
 		}
