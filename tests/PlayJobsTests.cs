@@ -1,5 +1,5 @@
 /*
- * Jobs 1-10, 20-22 (launch, packs, levels, play, navigation, hints, settings, 6 sides, time trial, daily puzzles,
+ * The play jobs (launch, packs, levels, play, navigation, hints, settings, 6 sides, time trial, daily puzzles,
  * daily bonus hint, kept state, background) played as a user would against the stand-in server, then the rules
  * they rest on.
  */
@@ -54,7 +54,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job01_LaunchLoadsTheGameAfterTheBarAndAsksForARatingEveryThirdLaunchUntilOk()
+    public void LaunchLoadsTheGameAfterTheBarAndAsksForARatingEveryThirdLaunchUntilOk()
     {
         var run = Run();
         var first = Shows(run.Play("wait 2", "show", "wait 4", "show"));
@@ -72,7 +72,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job02_PackListShowsFreePacksWithStarsAndLocksSixSides()
+    public void PackListShowsFreePacksWithStarsAndLocksSixSides()
     {
         var shows = Shows(Run().Play(Cmds(Packs, "show", "click button6Sides", "wait 1", "click 6 Sides", "wait 1", "show")));
         Assert.Contains("[buttonBasic] <tab_selected>\nlabel: Classic\n[button6Sides] <tab>\nlabel: 6 Sides\n[PackListItem(Clone)]\n"
@@ -85,7 +85,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job03_LevelBrowserPagesTheLevelsAndScrollsToTheLastOpenedOne()
+    public void LevelBrowserPagesTheLevelsAndScrollsToTheLastOpenedOne()
     {
         var shows = Shows(Run().Play(Cmds(Classic, "show", "click 30", "wait 1", "click buttonNext", "wait 1", "key Escape", "wait 1",
             "show", "drag 100,1000 900,1000", "wait 1", "show")));
@@ -99,7 +99,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job04_DrawingConnectsThePairsWinsAndSavesTheStars()
+    public void DrawingConnectsThePairsWinsAndSavesTheStars()
     {
         var shows = Shows(Run().Play(Cmds(Level1, "show", "drag 0:0:0 0:1:0 0:1:1 0:2:1", "show", "drag 0:1:1 0:1:0", "show",
             "drag 0:1:0 0:2:0 1:0:0", Solve1.Skip(1).ToArray(), "show", "key Escape", "wait 1", "key Escape", "wait 1", "show", "key Escape", "wait 1", "show")));
@@ -118,7 +118,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job05_NextPreviousRestartAndTheLastLevelGoesBack()
+    public void NextPreviousRestartAndTheLastLevelGoesBack()
     {
         var solve32 = new[]
         {
@@ -144,7 +144,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job06_HintsRevealPathsCountDownAndRunOut()
+    public void HintsRevealPathsCountDownAndRunOut()
     {
         var shows = Shows(Run().Play(Cmds(Classic, "click 2", "wait 1", "drag 0:0:0 0:0:1", Hint, "show",
             Hint, Hint, Hint, "wait 2", "show", "click buttonNextLevel", "wait 2", Hint, Hint, "show")));
@@ -158,7 +158,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job07_SettingsToggleTheSoundSpriteAndLabelsKeepingThePuzzle()
+    public void SettingsToggleTheSoundSpriteAndLabelsKeepingThePuzzle()
     {
         var shows = Shows(Run().Play(Cmds(Level1, "drag 0:0:0 0:1:0 0:2:0 1:0:0", "click ToggleSettings", "wait 1", "show",
             "click ToggleSound", "click ToggleLabels", "wait 1", "show")));
@@ -169,7 +169,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job08_SixSidesTurnsOnADragAndDrawsAfterALongPress()
+    public void SixSidesTurnsOnADragAndDrawsAfterALongPress()
     {
         var run = Run();
         var shows = Shows(run.Play(Cmds(Level1, Solve1, "click buttonNextLevel", "wait 1", "key Escape", "wait 1", "key Escape",
@@ -191,7 +191,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job09_TimeTrialCountsDownAdvancesEndsWithTheStreakAndRestarts()
+    public void TimeTrialCountsDownAdvancesEndsWithTheStreakAndRestarts()
     {
         // under the ended dialog: drags along face 0 each way from every tile, so some start on a dot (the level is random)
         var snake = new[] { "0:0:0", "0:1:0", "0:2:0", "0:2:1", "0:1:1", "0:0:1", "0:0:2", "0:1:2", "0:2:2" };
@@ -212,7 +212,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job10_DailyPuzzlesSameOnTheDayTotalStarsAndANewDayStartsOver()
+    public void DailyPuzzlesSameOnTheDayTotalStarsAndANewDayStartsOver()
     {
         var run = Run();
         var daily = new[] { "wait 6", "click OpenDailyPuzzlePack", "wait 1", "click buttonOK", "wait 1", "show", "click 1", "wait 1", "show" };
@@ -236,7 +236,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job20_ADailyBonusHintOncePerNewDay()
+    public void ADailyBonusHintOncePerNewDay()
     {
         var run = Run();
         var store = new[] { "wait 7", "show", "click ScreenStore", "wait 1", "show" };
@@ -253,7 +253,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job21_ARestartKeepsProgressStreaksHintsSettingsAndTheLastOpenedLevel()
+    public void ARestartKeepsProgressStreaksHintsSettingsAndTheLastOpenedLevel()
     {
         var run = Run();
         run.Play(Cmds(Level1, Solve1, "click buttonNextLevel", "wait 1", "click ToggleSettings", "wait 1", "click ToggleSound",
@@ -271,7 +271,7 @@ public class PlayJobsTests
     }
 
     [Fact]
-    public void Job22_BackgroundPipesRunBehindTheMenusAndStopDuringPlay()
+    public void BackgroundPipesRunBehindTheMenusAndStopDuringPlay()
     {
         var shows = Shows(Run().Play(Cmds(Launch, "show", "wait 1", "show", "click ButtonPlay_Click", "wait 1", "click buttonOK",
             "wait 1", "click Classic", "wait 1", "click 1", "wait 1", "show", "wait 2", "show", "key Escape", "wait 1", "show")));

@@ -1,4 +1,4 @@
-// The puzzle core in-process: jobs 23-25 and the rules the play jobs (4-6, 10) rest on.
+// The puzzle core in-process: puzzle files, editing and cloud save data, and the rules that play, hints and daily puzzles rest on.
 using System;
 using System.Collections.Generic;
 using System.IO;

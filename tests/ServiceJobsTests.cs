@@ -1,5 +1,5 @@
 /*
- * Jobs 11-19 (store, about, leaderboard, change name, rate, info messages, remote settings, ads, exit popup)
+ * The service jobs (store, about, leaderboard, change name, rate, info messages, remote settings, ads, exit popup)
  * played as a user would against the stand-in server, then the rules they rest on.
  */
 using System;
@@ -46,7 +46,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job11_StoreAsksTheBillingWhichAnswersUnpaidAndTheFreeHintCreditsOnce()
+    public void StoreAsksTheBillingWhichAnswersUnpaidAndTheFreeHintCreditsOnce()
     {
         var output = new PlayerRun(_fixture.Server.Url).Play("wait 6", "click ScreenStore", "wait 1", "click RequestPurchaseHints10",
             "click StorePackItem(Clone)", "click buttonBuyPacks", "wait 1", "click buttonFreeHint", "wait 3", "show",
@@ -61,7 +61,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job12_CloudSyncShowsWhatIsStoredAndResetClearsOnlyOnOk()
+    public void CloudSyncShowsWhatIsStoredAndResetClearsOnlyOnOk()
     {
         var reset = new[] { "click ScreenAbout", "wait 1", "show", "click ResetPackProgress" };
         var toPacks = new[] { "key Escape", "wait 1", "click ButtonPlay_Click", "wait 1", "show" };
@@ -76,7 +76,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job13_LeaderboardSubmitsTheStarsAndListsTheRanking()
+    public void LeaderboardSubmitsTheStarsAndListsTheRanking()
     {
         var output = new PlayerRun(_fixture.Server.Url).Play(Cmds(OpenLevel1, Solve1, ToMain, "click LeaderboardController", "wait 2", "show"));
 
@@ -87,7 +87,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job14_RenameRefusesAnEmptyNameAndSavesAnAcceptedOne()
+    public void RenameRefusesAnEmptyNameAndSavesAnAcceptedOne()
     {
         var name = "N" + Guid.NewGuid().ToString("N").Substring(0, 14); // typed with 5 more characters than the field holds
         var run = new PlayerRun(_fixture.Server.Url);
@@ -106,7 +106,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job15_RatePopupOnTheThirdMainScreenAndFiveStarsOpenTheStore()
+    public void RatePopupOnTheThirdMainScreenAndFiveStarsOpenTheStore()
     {
         var storeAndBack = new[] { "click ScreenStore", "wait 1", "key Escape", "wait 1" };
         var output = new PlayerRun(_fixture.Server.Url).Play(Cmds("wait 6", storeAndBack, storeAndBack, "show", "click Rate4", "wait 1",
@@ -120,7 +120,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job16_InfoMessageBeforeThePackListAndNeverAgainAfterOk()
+    public void InfoMessageBeforeThePackListAndNeverAgainAfterOk()
     {
         var run = new PlayerRun(_fixture.Server.Url);
         var output = run.Play("wait 6", "click ButtonPlay_Click", "wait 1", "show", "click buttonOK", "wait 1", "show");
@@ -145,7 +145,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job17_RemoteSettingsTimeTheInterstitials()
+    public void RemoteSettingsTimeTheInterstitials()
     {
         // the scene's timings (30 s + 30 s on a first launch) would not load one before the second dismiss;
         // the server's (20 s + 10 s) show one there
@@ -158,7 +158,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job18_BannerAndInterstitialsAfterTheWonDialogAndTheMediation()
+    public void BannerAndInterstitialsAfterTheWonDialogAndTheMediation()
     {
         var output = new PlayerRun(_fixture.Server.Url).Play(Cmds(OpenLevel1, "wait 30", Solve1, "click buttonNextLevel", "wait 2",
             ReplayNext, "show", "key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1",
@@ -171,7 +171,7 @@ public class ServiceJobsTests
     }
 
     [Fact]
-    public void Job19_ExitPopupShowsMoreGamesInstallLogsAndQuitEnds()
+    public void ExitPopupShowsMoreGamesInstallLogsAndQuitEnds()
     {
         var output = new PlayerRun(_fixture.Server.Url).Play("wait 6", "key Escape", "wait 1", "show", "click ClickedInstall", "wait 1",
             "click BtnClick1", "wait 1", "show");
