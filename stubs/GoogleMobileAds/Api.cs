@@ -9,13 +9,11 @@ namespace GoogleMobileAds.Api
 {
     public class AdRequest
     {
-        public readonly List<string> TestDevices = new List<string>();
-
         public class Builder
         {
             readonly AdRequest _request = new AdRequest();
 
-            public Builder AddTestDevice(string deviceId) { _request.TestDevices.Add(deviceId); return this; }
+            public Builder AddTestDevice(string deviceId) { return this; }
 
             public AdRequest Build() { return _request; }
         }

@@ -23,11 +23,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static void OpenURL(string url) => EngineHost.Print("OpenURL: " + url);
-        public static void Quit()
-        {
-            EngineHost.Print("Quit");
-            EngineHost.QuitRequested = true;
-        }
     }
 
     public static class SleepTimeout

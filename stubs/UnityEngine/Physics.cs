@@ -5,15 +5,12 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collider : Component
@@ -57,7 +54,7 @@ namespace UnityEngine
                 }
                 if (miss || tMin >= best) continue;
                 best = tMin;
-                hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(tMin), distance = tMin };
+                hitInfo = new RaycastHit { collider = box };
             }
             return hitInfo.collider != null;
         }

@@ -115,7 +115,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material instance;
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
         // as Unity: the first use of .material gives this renderer its own copy
         public Material material

@@ -1,13 +1,11 @@
 // Stands in for Unity's engine API (UnityEngine): Transform hierarchy, RectTransform and RectTransformUtility.
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 localPos, localScl = Vector3.one;
         internal Quaternion localRot = Quaternion.identity;
@@ -90,8 +88,6 @@ namespace UnityEngine
             l.Insert(Mathf.Clamp(index, 0, l.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         // turns this transform into a RectTransform in place (Unity does so when a UI component is added)
         internal RectTransform ToRect()

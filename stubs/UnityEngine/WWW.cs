@@ -18,7 +18,6 @@ namespace UnityEngine
 
         WWW(string url, HttpContent content)
         {
-            this.url = url;
             task = Fetch(url, content);
         }
 
@@ -33,7 +32,6 @@ namespace UnityEngine
             catch (Exception e) { failure = e.InnerException?.Message ?? e.Message; data = new byte[0]; }
         }
 
-        public string url { get; }
         // frames run faster than real time here: a routine waiting on a request blocks until it is answered
         internal void Wait() => task.Wait();
         public string error { get { task.Wait(); return failure; } }

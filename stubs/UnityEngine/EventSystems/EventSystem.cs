@@ -21,9 +21,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerPress { get; set; }
         public bool dragging { get; set; }
     }
 
@@ -67,20 +64,19 @@ namespace UnityEngine.EventSystems
         /// then released: down, begin drag, drag..., up, click or end drag, as Unity sends them.</summary>
         public static void Drag(GameObject go, Vector2 from, Vector2 to)
         {
-            var e = new PointerEventData { position = from, pressPosition = from };
+            var e = new PointerEventData { position = from };
             var threshold = current != null ? current.pixelDragThreshold : 10;
             pointerOver = go;
             try
             {
                 var press = Handler<IPointerDownHandler>(go);
                 Run<IPointerDownHandler>(press, h => h.OnPointerDown(e));
-                e.pointerPress = press = press ?? Handler<IPointerClickHandler>(go);
+                press = press ?? Handler<IPointerClickHandler>(go);
                 var drag = Handler<IDragHandler>(go);
                 int steps = Mathf.CeilToInt(Vector2.Distance(from, to) / 10f);
                 for (int i = 1; i <= steps && drag != null; i++)
                 {
                     var p = Vector2.Lerp(from, to, (float)i / steps);
-                    e.delta = p - e.position;
                     e.position = p;
                     if (!e.dragging && Vector2.Distance(p, from) >= threshold)
                     {
@@ -89,7 +85,7 @@ namespace UnityEngine.EventSystems
                         if (press != drag)
                         {
                             Run<IPointerUpHandler>(press, h => h.OnPointerUp(e));
-                            e.pointerPress = press = null;
+                            press = null;
                         }
                     }
                     if (e.dragging) Run<IDragHandler>(drag, h => h.OnDrag(e));
